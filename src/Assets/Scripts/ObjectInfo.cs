@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class ObjectInfo : MonoBehaviour
+{
+    public WorldObject worldObject;
+}
