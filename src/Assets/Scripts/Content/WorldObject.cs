@@ -37,6 +37,8 @@ public class WorldObject : NetworkBehaviour {
     [SerializeField] public NetworkVariable<bool> audioOnProximity;
     [SerializeField] public NetworkVariable<float> audioOnProximityDistance;
 
+    public DateTime time;
+
     [SerializeField] public GameObject content;
     [SerializeField] public GameObject handle;
     private readonly ProximityZone contentProximityZone;

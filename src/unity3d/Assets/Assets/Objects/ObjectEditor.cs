@@ -99,7 +99,7 @@ public class ObjectEditor : NetworkBehaviour, IObjectInteractionListener
         if (target != null)
         {
             WorldObject wo = target.GetComponent<WorldObject>();
-            if (wo == null || wo.colliderPolicy.Value != ColliderPolicy.CUBES)
+            if (wo == null || (Colliderator.ColliderPolicy)wo.colliderPolicy.Value != Colliderator.ColliderPolicy.BoundingBoxes)
             {
                 return;
             }
@@ -294,17 +294,17 @@ public class ObjectEditor : NetworkBehaviour, IObjectInteractionListener
         WorldManager worldManager = WorldServices.GetWorldManager();
         if (worldManager != null)
         {
-            WorldObject worldObject = wildlyInstantiatedObject.GetComponent<WorldObject>();
+            ModelObject worldObject = wildlyInstantiatedObject.GetComponent<ModelObject>();
             string guid = Guid.NewGuid().ToString();
-            worldObject.objectId.Value = guid;
+            worldObject.objectUUID.Value = guid;
             worldObject.content.transform.localScale = scale;
             worldObject.creator.Value = creator;
             worldObject.time = DateTime.UtcNow;
-            worldObject.urlSource.Value = url;
+            worldObject.modelURL.Value = url;
             worldObject.objectName.Value = name;
-            worldObject.text.Value = text;
-            worldObject.audiosourceURLSource.Value = audiosourceURL;
-            worldObject.audiosourceAssetCollectionURLSource.Value = audiosourceAssetCollectionURL;
+            worldObject.objectText.Value = text;
+            worldObject.audiosourceURL.Value = audiosourceURL;
+            worldObject.audiosourceAssetCollectionURL.Value = audiosourceAssetCollectionURL;
             worldObject.audiosourceAssetID.Value = audiosourceAssetID;
 
             // Note: before spawning on network, so names are synchronized
@@ -330,26 +330,26 @@ public class ObjectEditor : NetworkBehaviour, IObjectInteractionListener
         GameObject wildlyInstantiatedObject = Instantiate(this.primObjectPrefab, position, rotation);
         GameObject target = null;
 
-        PrimController pc = wildlyInstantiatedObject.GetComponent<PrimController>();
-        pc.type.Value = type;
+        PrimObject pc = wildlyInstantiatedObject.GetComponent<PrimObject>();
+        pc.primType.Value = type;
 
         WorldManager worldManager = WorldServices.GetWorldManager();
         if (worldManager != null)
         {
             WorldObject worldObject = wildlyInstantiatedObject.GetComponent<WorldObject>();
             string guid = Guid.NewGuid().ToString();
-            worldObject.objectId.Value = guid;
-            pc.color.Value = color;
-            pc.textureURI.Value = textureURI;
+            worldObject.objectUUID.Value = guid;
+            pc.primColor.Value = color;
+            pc.primTextureURL.Value = textureURI;
             worldObject.content.transform.localScale = scale;
             worldObject.creator.Value = creator;
             worldObject.time = DateTime.UtcNow;
             worldObject.objectName.Value = name;
-            worldObject.text.Value = text;
-            worldObject.textureAssetCollectionURISource.Value = textureAssetCollectionURI;
-            worldObject.textureAssetID.Value = textureAssetID;
-            worldObject.audiosourceURLSource.Value = audiosourceURL;
-            worldObject.audiosourceAssetCollectionURLSource.Value = audiosourceAssetCollectionURL;
+            worldObject.objectText.Value = text;
+            pc.textureAssetCollectionURL.Value = textureAssetCollectionURI;
+            pc.textureAssetID.Value = textureAssetID;
+            worldObject.audiosourceURL.Value = audiosourceURL;
+            worldObject.audiosourceAssetCollectionURL.Value = audiosourceAssetCollectionURL;
             worldObject.audiosourceAssetID.Value = audiosourceAssetID;
 
             // Note: before spawning on network, so names are synchronized
@@ -543,10 +543,10 @@ public class ObjectEditor : NetworkBehaviour, IObjectInteractionListener
     protected void SetTargetColorServerRpc(NetworkObjectReference target, Color color)
     {
         GameObject networkObject = (GameObject)target;
-        PrimController pc = networkObject.GetComponent<WorldObject>().content.GetComponent<PrimController>();
+        PrimObject pc = networkObject.GetComponent<PrimObject>();
         if (pc != null)
         {
-            pc.color.Value = color;
+            pc.primColor.Value = color;
             PrimColorSetClientRpc(target, color);
             // Note: don't bother to Update()
         }
@@ -587,14 +587,13 @@ public class ObjectEditor : NetworkBehaviour, IObjectInteractionListener
     protected void SetTargetTextureServerRpc(NetworkObjectReference target, string textureURL, string textureAssetID, string textureAssetCollectionURL)
     {
         GameObject networkObject = (GameObject)target;
-        PrimController pc = networkObject.GetComponent<WorldObject>().content.GetComponent<PrimController>();
+        PrimObject pc = networkObject.GetComponent<PrimObject>();
         if (pc != null)
         {
-            pc.textureURI.Value = textureURL;
-            WorldObject wo = networkObject.GetComponent<WorldObject>();
-            wo.textureAssetID.Value = textureAssetID;
-            wo.textureAssetCollectionURISource.Value = textureAssetCollectionURL;
-            PrimColorSetClientRpc(target, pc.color.Value);
+            pc.primTextureURL.Value = textureURL;
+            pc.textureAssetID.Value = textureAssetID;
+            pc.textureAssetCollectionURL.Value = textureAssetCollectionURL;
+            PrimColorSetClientRpc(target, pc.primColor.Value);
             TextureSetClientRpc(target, textureURL);
         }
     }
@@ -664,6 +663,7 @@ public class ObjectEditor : NetworkBehaviour, IObjectInteractionListener
         List<AudioSource> audioSources = networkObject.GetComponents<AudioSource>().ToList();
         audioSources.Add(networkObject.GetComponentInChildren<AudioSource>());
         audioSources.Add(networkObject.GetComponentInParent<AudioSource>());
+        audioSources.RemoveAll(audioSource => audioSource == null);
         foreach (AudioSource audioSource in audioSources)
         {
             audioManager.Add(delegate (AudioClip clip)
@@ -681,7 +681,7 @@ public class ObjectEditor : NetworkBehaviour, IObjectInteractionListener
         GameObject networkObject = (GameObject)target;
         WorldObject wo = networkObject.GetComponent<WorldObject>();
         wo.audiosourceAssetID.Value = audiosourceAssetID;
-        wo.audiosourceAssetCollectionURLSource.Value = audiosourceAssetCollectionURL;
+        wo.audiosourceAssetCollectionURL.Value = audiosourceAssetCollectionURL;
         AudiosourceSetClientRpc(target, audiosourceURL);
     }
 
@@ -944,14 +944,14 @@ public class ObjectEditor : NetworkBehaviour, IObjectInteractionListener
     protected void ColliderPolicySetClientRpc(NetworkObjectReference target, int colliderPolicy)
     {
         GameObject wo = (GameObject)target;
-        Colliderator.SetColliderPolicy(wo, (ColliderPolicy)colliderPolicy);
+        Colliderator.Colliderify(wo, (Colliderator.ColliderPolicy)colliderPolicy, wo.GetComponent<WorldObject>().collidable.Value);
     }
 
     [Rpc(SendTo.Server, InvokePermission = RpcInvokePermission.Everyone)]
     protected void SetTargetColliderPolicyServerRpc(NetworkObjectReference target, int colliderPolicy)
     {
         WorldObject wo = ((GameObject)target).GetComponent<WorldObject>();
-        wo.colliderPolicy.Value = (ColliderPolicy)colliderPolicy;
+        wo.colliderPolicy.Value = colliderPolicy;
         ColliderPolicySetClientRpc(target, colliderPolicy);
     }
 
@@ -979,7 +979,7 @@ public class ObjectEditor : NetworkBehaviour, IObjectInteractionListener
         GameObject networkObject = (GameObject)target;
         TMP_Text textControl = networkObject.GetComponent<WorldObject>().content.GetComponentInChildren<TMP_Text>();
         textControl.text = text;
-        networkObject.GetComponent<WorldObject>().content.GetGameObject(ChildPurpose.Text).GetComponent<WorldObject>().text.Value = text; // So NetworkList can keep track
+        networkObject.GetComponent<WorldObject>().objectText.Value = text; // So NetworkList can keep track
         NumberTextBounds.UpdateScale(text.Length);
     }
 
@@ -989,7 +989,7 @@ public class ObjectEditor : NetworkBehaviour, IObjectInteractionListener
         // Note: implies server authority
         WorldObject wo = ((GameObject)target).GetComponent<WorldObject>();
         // Note: NetworkVariables seem to be sent to clients at a very conservative or up-sampled rate.
-        wo.text.Value = text;
+        wo.objectText.Value = text;
         TextSetClientRpc(target, text);
     }
 
@@ -1017,10 +1017,10 @@ public class ObjectEditor : NetworkBehaviour, IObjectInteractionListener
         WorldObject wo = ((GameObject)target).GetComponent<WorldObject>();
 
         // Reqyuest change to collider, if needed.
-        ColliderPolicy colliderPolicy = wo.colliderPolicy.Value;
-        if (colliderPolicy == ColliderPolicy.CUBES)
+        Colliderator.ColliderPolicy colliderPolicy = (Colliderator.ColliderPolicy)wo.colliderPolicy.Value;
+        if (colliderPolicy == Colliderator.ColliderPolicy.BoundingBoxes)
         {
-            Colliderator.SetColliderPolicy(wo.gameObject, colliderPolicy);
+            Colliderator.Colliderify(wo.gameObject, colliderPolicy, wo.collidable.Value);
         }
     }
 
@@ -1065,7 +1065,7 @@ public class ObjectEditor : NetworkBehaviour, IObjectInteractionListener
     protected void SetTargetInvisibleServerRpc(NetworkObjectReference target, bool invisible)
     {
         GameObject networkObject = (GameObject)target;
-        networkObject.GetComponent<WorldObject>().content.GetComponent<WorldObject>().invisible.Value = invisible;
+        networkObject.GetComponent<WorldObject>().invisible.Value = invisible;
         InvisibleSetClientRpc(target, invisible);
     }
 
@@ -1091,7 +1091,7 @@ public class ObjectEditor : NetworkBehaviour, IObjectInteractionListener
     protected void SetTargetContentOnInteractionServerRpc(NetworkObjectReference target, bool v)
     {
         GameObject networkObject = (GameObject)target;
-        networkObject.GetComponent<WorldObject>().content.GetComponent<WorldObject>().contentOnInteraction.Value = v;
+        networkObject.GetComponent<WorldObject>().contentOnInteraction.Value = v;
         ContentOnInteractionSetClientRpc(target, v);
     }
 
@@ -1124,7 +1124,7 @@ public class ObjectEditor : NetworkBehaviour, IObjectInteractionListener
     protected void SetTargetContentOnProximityServerRpc(NetworkObjectReference target, bool v)
     {
         GameObject networkObject = (GameObject)target;
-        networkObject.GetComponent<WorldObject>().content.GetComponent<WorldObject>().contentOnProximity.Value = v;
+        networkObject.GetComponent<WorldObject>().contentOnProximity.Value = v;
         ContentOnProximitySetClientRpc(target, v);
     }
 
@@ -1157,7 +1157,7 @@ public class ObjectEditor : NetworkBehaviour, IObjectInteractionListener
     protected void SetTargetContentOnProximityDistanceServerRpc(NetworkObjectReference target, float v)
     {
         GameObject networkObject = (GameObject)target;
-        networkObject.GetComponent<WorldObject>().content.GetComponent<WorldObject>().contentOnProximityDistance.Value = v;
+        networkObject.GetComponent<WorldObject>().contentOnProximityDistance.Value = v;
         ContentOnProximityDistanceSetClientRpc(target, v);
     }
 
