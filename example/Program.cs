@@ -188,7 +188,7 @@ public static class Program
             case float number:
                 return number.ToString(CultureInfo.InvariantCulture);
             case Material material:
-                return $"({material.name} {material.color} texture {Format(material.mainTexture)} queue {material.renderQueue} alphablend {material.IsKeywordEnabled("_ALPHABLEND_ON")})";
+                return $"({material.name} {material.color} texture {Format(material.mainTexture)} queue {material.renderQueue})";
             case Texture texture:
                 return $"{texture.name}:{texture.width}x{texture.height}";
             case AudioClip clip:

@@ -7,11 +7,9 @@ namespace ColliderVisualizer
     {
         public Shader coloredShader;
         public Color WireColor;
-        public Collider collider { get; private set; }
-
+        // Draws nothing: no renderer runs here.
         public void Initialize()
         {
-            collider = GetComponent<Collider>();
         }
     }
 }

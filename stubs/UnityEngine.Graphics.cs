@@ -45,8 +45,6 @@ namespace UnityEngine
         public void EnableKeyword(string keyword) => keywords.Add(keyword);
 
         public void DisableKeyword(string keyword) => keywords.Remove(keyword);
-
-        public bool IsKeywordEnabled(string keyword) => keywords.Contains(keyword);
     }
 
     public class Renderer : Component

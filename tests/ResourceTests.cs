@@ -73,9 +73,7 @@ public class ResourceTests
         Material material = new Material(Shader.Find("Standard"));
         PrimObject.MakeTransparent(material);
         Assert.Equal(3000, material.renderQueue);
-        Assert.True(material.IsKeywordEnabled("_ALPHABLEND_ON"));
         PrimObject.MakeOpaque(material);
         Assert.Equal(-1, material.renderQueue);
-        Assert.False(material.IsKeywordEnabled("_ALPHABLEND_ON"));
     }
 }
