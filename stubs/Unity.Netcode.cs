@@ -39,14 +39,12 @@ namespace Unity.Netcode
 
     public enum NetworkVariableReadPermission
     {
-        Everyone,
-        Owner
+        Everyone
     }
 
     public enum NetworkVariableWritePermission
     {
-        Server,
-        Owner
+        Server
     }
 
     [Serializable]

@@ -60,7 +60,7 @@ public class ResourceTests
     [Fact]
     public void ClearInternalBufferEmptiesTheInboundBuffer()
     {
-        NetworkTransform networkTransform = new GameObject().AddComponent<NetworkTransform>();
+        NetworkTransform networkTransform = new GameObject("Object").AddComponent<NetworkTransform>();
         List<Vector3> buffer = (List<Vector3>)typeof(NetworkTransform).GetField("m_InboundInterpolationBuffer", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(networkTransform);
         buffer.Add(Vector3.one);
         networkTransform.ClearInternalBuffer();
