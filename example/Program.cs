@@ -15,7 +15,7 @@ public static class Program
     {
         string email = args.Length > 0 ? args[0] : null;
         AccessControl.Role role = args.Length > 1 ? Enum.Parse<AccessControl.Role>(args[1], true) : AccessControl.Role.Visitor;
-        Scene scene = new Scene(email, role, args.Length > 2 ? args[2] : null);
+        Scene scene = new Scene(email, role, args.Length > 2 ? args[2] : null, args.Length > 3 ? new Uri(args[3]) : null);
         Console.WriteLine($"Hosting a world as {email ?? "a visitor"} ({role}). Commands: an ObjectEditor method with its arguments, click [NAME], key translate|rotate|scale, drag x,y,z, walk x,y,z, show NAME.");
 
         string line;

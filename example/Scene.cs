@@ -19,9 +19,9 @@ public class Scene
     public readonly ObjectInteraction interaction;
     public readonly ObjectEditor editor;
 
-    public Scene(string email, AccessControl.Role role, string token)
+    public Scene(string email, AccessControl.Role role, string token, Uri server = null)
     {
-        ClientServices.Get().User().SignIn(email, token, role);
+        ClientServices.Get().User().SignIn(email, token, role, server);
         WorldServices.SetWorldManager(worldManager);
 
         player = new GameObject("Player");

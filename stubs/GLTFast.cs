@@ -1,4 +1,5 @@
 // Stand-in for the glTFast package (GLTFast): loads a .gltf or .glb file through SharpGLTF into child GameObjects.
+using System;
 using System.Threading.Tasks;
 using SharpGLTF.Schema2;
 using UnityEngine;
@@ -23,7 +24,7 @@ namespace GLTFast
 
         public async Task<bool> Load(string url)
         {
-            ModelRoot model = await Task.Run(() => ModelRoot.Load(url));
+            ModelRoot model = await Task.Run(() => ModelRoot.Load(new Uri(url).LocalPath));
             foreach (Node node in model.LogicalNodes)
             {
                 if (node.Mesh != null)

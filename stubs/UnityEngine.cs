@@ -452,7 +452,15 @@ namespace UnityEngine
                 step();
                 while (Volatile.Read(ref operations) > 0 || queue.Count > 0)
                 {
-                    queue.Take()();
+                    try
+                    {
+                        queue.Take()();
+                    }
+                    catch (Exception e)
+                    {
+                        // As the engine does, an exception out of a continuation is logged and the loop goes on.
+                        Debug.LogError(e);
+                    }
                 }
             }
             finally

@@ -1,8 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using ColliderVisualizer;
 using RuntimeHandle;
 using TMPro;
+using Unity.Netcode;
 using Unity.Netcode.Components;
 using UnityEngine;
 using Xunit;
@@ -59,7 +61,7 @@ public class ObjectEditorTests
     public void SpawnedModelHasItsMeshNodesWithColliders()
     {
         Scene scene = World.Editor();
-        string url = World.File("tri.gltf", System.Text.Encoding.UTF8.GetBytes(World.GLTF));
+        string url = World.File("tri model.gltf", System.Text.Encoding.UTF8.GetBytes(World.GLTF));
         scene.Step(() => scene.editor.SpawnModel(url, "tri", "a model"));
         WorldObject model = scene.Find("tri");
         MeshFilter node = model.content.GetComponentInChildren<MeshFilter>();
@@ -126,6 +128,8 @@ public class ObjectEditorTests
         WorldObject box = World.Selected(scene, "box");
         scene.Step(() => scene.editor.SetTargetLocked(true));
         scene.Step(() => scene.editor.DeleteTarget());
+        // As another client invokes the server's RPC, past the editor's own checks.
+        scene.Step(() => typeof(ObjectEditor).GetMethod("DeleteTargetServerRpc", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(scene.editor, new object[] { (NetworkObjectReference)box.gameObject }));
         Assert.Single(scene.worldManager.GetObjects());
 
         scene.Step(() => scene.editor.SetTargetLocked(false));
@@ -158,14 +162,15 @@ public class ObjectEditorTests
         Scene scene = World.Editor();
         WorldObject box = World.Selected(scene, "box");
         AudioSource source = box.content.GetComponent<AudioSource>();
+        scene.Step(() => scene.editor.SetTargetAudioAutoplay(true));
         scene.Step(() => scene.editor.SetTargetAudiosourceURL(World.Wav(), "", ""));
         Assert.Equal(8, source.clip.samples);
         Assert.True(source.isPlaying);
+        Assert.Equal(World.Wav(), box.audiosourceURL.Value.ToString());
         scene.Step(() => scene.editor.SetTargetLoopPlayback(true));
         scene.Step(() => scene.editor.SetTargetVolume(0.5f));
         scene.Step(() => scene.editor.SetTargetMinDistance(2));
         scene.Step(() => scene.editor.SetTargetMaxDistance(9));
-        scene.Step(() => scene.editor.SetTargetAudioAutoplay(true));
         Assert.Equal((true, 0.5f, 2f, 9f), (source.loop, source.volume, source.minDistance, source.maxDistance));
         scene.Step(() => scene.editor.SetTargetAudioAutoplay(false));
         Assert.False(source.isPlaying);

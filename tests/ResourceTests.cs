@@ -12,7 +12,7 @@ using Xunit;
 public class ResourceTests
 {
     [Fact]
-    public async Task HttpResourceIsDownloadedOnceWithTheToken()
+    public async Task HttpResourceIsDownloadedOnceWithTheTokenOnlyFromItsServer()
     {
         TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
@@ -20,6 +20,7 @@ public class ResourceTests
         probe.Stop();
         using HttpListener server = new HttpListener();
         server.Prefixes.Add(prefix);
+        server.Prefixes.Add(prefix.Replace("127.0.0.1", "localhost"));
         server.Start();
         List<string> requests = new List<string>();
         _ = Task.Run(async () =>
@@ -35,12 +36,15 @@ public class ResourceTests
             }
         });
 
+        ClientServices.Get().User().SignIn("alice@example.com", "secret", AccessControl.Role.Creator, new Uri(prefix));
         ResourceCache cache = ClientServices.Get().ResourceCache();
         Uri url = new Uri(prefix + Guid.NewGuid() + ".png");
         Uri first = await cache.GetResourceURI(url, "secret", null);
         Uri second = await cache.GetResourceURI(url, "secret", null);
         Assert.Equal(first, second);
-        Assert.Equal(new[] { url.AbsolutePath + " Bearer secret" }, requests);
+        Uri elsewhere = new Uri(prefix.Replace("127.0.0.1", "localhost") + Guid.NewGuid() + ".png");
+        await cache.GetResourceURI(elsewhere, "secret", null);
+        Assert.Equal(new[] { url.AbsolutePath + " Bearer secret", elsewhere.AbsolutePath + " " }, requests);
         Assert.Equal(3, (await ClientServices.Get().ResourceLoader().LoadTexture2D(first)).height);
 
         HttpRequestException failure = await Assert.ThrowsAsync<HttpRequestException>(() => cache.GetResourceURI(new Uri(prefix + "missing"), null, null));

@@ -23,7 +23,7 @@ public class ModelObject : WorldObject
 
         gltf.InstantiationSettings = new InstantiationSettings();
         gltf.InstantiationSettings.Mask = ComponentType.Animation;
-        await gltf.Load(real_uri.AbsolutePath);
+        await gltf.Load(real_uri.AbsoluteUri);
 
         PostNetworkSpawn();
     }

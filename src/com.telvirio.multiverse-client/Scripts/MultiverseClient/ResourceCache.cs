@@ -12,7 +12,8 @@ public class ResourceCache
     private readonly HttpClient client = new HttpClient();
     private readonly string folder = Path.Combine(Path.GetTempPath(), "multiverse-client-cache");
 
-    // Resolves a resource into a local file: http(s) resources are downloaded once into the cache folder.
+    // Resolves a resource into a local file: http(s) resources are downloaded once into the cache folder,
+    // with the token only when they are on the server it was issued for.
     public async Task<Uri> GetResourceURI(Uri uri, string token, Action<float> progress)
     {
         if (uri.IsFile)
@@ -26,7 +27,7 @@ public class ResourceCache
         {
             Debug.Log($"RESOURCE_CACHE downloading {uri}");
             HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, uri);
-            if (!string.IsNullOrEmpty(token))
+            if (!string.IsNullOrEmpty(token) && Uri.Compare(uri, ClientServices.Get().User().GetServer(), UriComponents.SchemeAndServer, UriFormat.Unescaped, StringComparison.OrdinalIgnoreCase) == 0)
             {
                 request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token);
             }
@@ -37,7 +38,9 @@ public class ResourceCache
             }
             byte[] data = await response.Content.ReadAsByteArrayAsync();
             Directory.CreateDirectory(folder);
-            await File.WriteAllBytesAsync(path, data);
+            string part = path + "." + Guid.NewGuid() + ".part";
+            await File.WriteAllBytesAsync(part, data);
+            File.Move(part, path, true);
         }
         progress?.Invoke(1.0f);
         return new Uri(path);

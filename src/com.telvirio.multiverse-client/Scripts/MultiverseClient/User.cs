@@ -1,4 +1,6 @@
-// The signed-in user. Sign-in is a service this program can't reach: the start hands in the email, token and role.
+using System;
+
+// The signed-in user. Sign-in is a service this program can't reach: the start hands in the email, token, role and the token's server.
 public class User
 {
     public class UserInfo
@@ -9,11 +11,13 @@ public class User
 
     private UserInfo currentUser;
     private string token;
+    private Uri server;
 
-    public void SignIn(string email, string token, AccessControl.Role role)
+    public void SignIn(string email, string token, AccessControl.Role role, Uri server = null)
     {
         this.currentUser = email == null ? null : new UserInfo { email = email, role = role };
         this.token = token;
+        this.server = server;
     }
 
     public UserInfo GetCurrentUser()
@@ -24,5 +28,11 @@ public class User
     public string GetToken()
     {
         return token;
+    }
+
+    // The server the token was issued for.
+    public Uri GetServer()
+    {
+        return server;
     }
 }

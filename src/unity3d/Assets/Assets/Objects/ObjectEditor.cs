@@ -407,7 +407,7 @@ public class ObjectEditor : NetworkBehaviour, IObjectInteractionListener
     protected void DeleteTargetServerRpc(NetworkObjectReference target)
     {
         // Note: implies server authority
-        if (target.TryGet(out NetworkObject networkObject))
+        if (target.TryGet(out NetworkObject networkObject) && !networkObject.GetComponent<WorldObject>().locked.Value)
         {
             WorldManager worldManager = WorldServices.GetWorldManager();
             if (worldManager != null)
@@ -682,6 +682,7 @@ public class ObjectEditor : NetworkBehaviour, IObjectInteractionListener
         WorldObject wo = networkObject.GetComponent<WorldObject>();
         wo.audiosourceAssetID.Value = audiosourceAssetID;
         wo.audiosourceAssetCollectionURL.Value = audiosourceAssetCollectionURL;
+        wo.audiosourceURL.Value = audiosourceURL;
         AudiosourceSetClientRpc(target, audiosourceURL);
     }
 
