@@ -288,13 +288,13 @@ public class ObjectEditor : NetworkBehaviour, IObjectInteractionListener
     [Rpc(SendTo.Server, InvokePermission = RpcInvokePermission.Everyone)]
     public void SpawnModelServerRpc(ulong invoker, string url, string name, string creator, string text, Vector3 position, Quaternion rotation, Vector3 scale, string audiosourceURL, string audiosourceAssetCollectionURL, string audiosourceAssetID)
     {
-        GameObject wildlyInstantiatedObject = Instantiate(this.modelObjectPrefab, position, rotation);
+        GameObject instantiatedObject = Instantiate(this.modelObjectPrefab, position, rotation);
         GameObject target = null;
 
         WorldManager worldManager = WorldServices.GetWorldManager();
         if (worldManager != null)
         {
-            ModelObject worldObject = wildlyInstantiatedObject.GetComponent<ModelObject>();
+            ModelObject worldObject = instantiatedObject.GetComponent<ModelObject>();
             string guid = Guid.NewGuid().ToString();
             worldObject.objectUUID.Value = guid;
             worldObject.content.transform.localScale = scale;
@@ -310,14 +310,14 @@ public class ObjectEditor : NetworkBehaviour, IObjectInteractionListener
             // Note: before spawning on network, so names are synchronized
             worldManager.CreateModelObject(worldObject);
 
-            NetworkObject networkObject = wildlyInstantiatedObject.GetComponent<NetworkObject>();
+            NetworkObject networkObject = instantiatedObject.GetComponent<NetworkObject>();
             networkObject.SpawnWithOwnership(invoker);
 
-            target = wildlyInstantiatedObject;
+            target = instantiatedObject;
         }
         else
         {
-            Destroy(wildlyInstantiatedObject);
+            Destroy(instantiatedObject);
             return;
         }
 
@@ -327,16 +327,16 @@ public class ObjectEditor : NetworkBehaviour, IObjectInteractionListener
     [Rpc(SendTo.Server, InvokePermission = RpcInvokePermission.Everyone)]
     public void SpawnPrimServerRpc(ulong invoker, PrimitiveType type, string name, string creator, string text, Color color, string textureURI, Vector3 position, Quaternion rotation, Vector3 scale, string textureAssetCollectionURI, string textureAssetID, string audiosourceURL, string audiosourceAssetCollectionURL, string audiosourceAssetID)
     {
-        GameObject wildlyInstantiatedObject = Instantiate(this.primObjectPrefab, position, rotation);
+        GameObject instantiatedObject = Instantiate(this.primObjectPrefab, position, rotation);
         GameObject target = null;
 
-        PrimObject pc = wildlyInstantiatedObject.GetComponent<PrimObject>();
+        PrimObject pc = instantiatedObject.GetComponent<PrimObject>();
         pc.primType.Value = type;
 
         WorldManager worldManager = WorldServices.GetWorldManager();
         if (worldManager != null)
         {
-            WorldObject worldObject = wildlyInstantiatedObject.GetComponent<WorldObject>();
+            WorldObject worldObject = instantiatedObject.GetComponent<WorldObject>();
             string guid = Guid.NewGuid().ToString();
             worldObject.objectUUID.Value = guid;
             pc.primColor.Value = color;
@@ -355,14 +355,14 @@ public class ObjectEditor : NetworkBehaviour, IObjectInteractionListener
             // Note: before spawning on network, so names are synchronized
             worldManager.CreatePrimObject(pc, worldObject);
 
-            NetworkObject networkObject = wildlyInstantiatedObject.GetComponent<NetworkObject>();
+            NetworkObject networkObject = instantiatedObject.GetComponent<NetworkObject>();
             networkObject.SpawnWithOwnership(invoker);
 
-            target = wildlyInstantiatedObject;
+            target = instantiatedObject;
         }
         else
         {
-            Destroy(wildlyInstantiatedObject);
+            Destroy(instantiatedObject);
             return;
         }
 
