@@ -330,8 +330,8 @@ public class ObjectEditor : NetworkBehaviour, IObjectInteractionListener
         GameObject instantiatedObject = Instantiate(this.primObjectPrefab, position, rotation);
         GameObject target = null;
 
-        PrimObject pc = instantiatedObject.GetComponent<PrimObject>();
-        pc.primType.Value = type;
+        PrimObject primObject = instantiatedObject.GetComponent<PrimObject>();
+        primObject.primType.Value = type;
 
         WorldManager worldManager = WorldServices.GetWorldManager();
         if (worldManager != null)
@@ -339,21 +339,21 @@ public class ObjectEditor : NetworkBehaviour, IObjectInteractionListener
             WorldObject worldObject = instantiatedObject.GetComponent<WorldObject>();
             string guid = Guid.NewGuid().ToString();
             worldObject.objectUUID.Value = guid;
-            pc.primColor.Value = color;
-            pc.primTextureURL.Value = textureURI;
+            primObject.primColor.Value = color;
+            primObject.primTextureURL.Value = textureURI;
             worldObject.content.transform.localScale = scale;
             worldObject.creator.Value = creator;
             worldObject.time = DateTime.UtcNow;
             worldObject.objectName.Value = name;
             worldObject.objectText.Value = text;
-            pc.textureAssetCollectionURL.Value = textureAssetCollectionURI;
-            pc.textureAssetID.Value = textureAssetID;
+            primObject.textureAssetCollectionURL.Value = textureAssetCollectionURI;
+            primObject.textureAssetID.Value = textureAssetID;
             worldObject.audiosourceURL.Value = audiosourceURL;
             worldObject.audiosourceAssetCollectionURL.Value = audiosourceAssetCollectionURL;
             worldObject.audiosourceAssetID.Value = audiosourceAssetID;
 
             // Note: before spawning on network, so names are synchronized
-            worldManager.CreatePrimObject(pc, worldObject);
+            worldManager.CreatePrimObject(primObject, worldObject);
 
             NetworkObject networkObject = instantiatedObject.GetComponent<NetworkObject>();
             networkObject.SpawnWithOwnership(invoker);
@@ -543,10 +543,10 @@ public class ObjectEditor : NetworkBehaviour, IObjectInteractionListener
     protected void SetTargetColorServerRpc(NetworkObjectReference target, Color color)
     {
         GameObject networkObject = (GameObject)target;
-        PrimObject pc = networkObject.GetComponent<PrimObject>();
-        if (pc != null)
+        PrimObject primObject = networkObject.GetComponent<PrimObject>();
+        if (primObject != null)
         {
-            pc.primColor.Value = color;
+            primObject.primColor.Value = color;
             PrimColorSetClientRpc(target, color);
             // Note: don't bother to Update()
         }
@@ -587,13 +587,13 @@ public class ObjectEditor : NetworkBehaviour, IObjectInteractionListener
     protected void SetTargetTextureServerRpc(NetworkObjectReference target, string textureURL, string textureAssetID, string textureAssetCollectionURL)
     {
         GameObject networkObject = (GameObject)target;
-        PrimObject pc = networkObject.GetComponent<PrimObject>();
-        if (pc != null)
+        PrimObject primObject = networkObject.GetComponent<PrimObject>();
+        if (primObject != null)
         {
-            pc.primTextureURL.Value = textureURL;
-            pc.textureAssetID.Value = textureAssetID;
-            pc.textureAssetCollectionURL.Value = textureAssetCollectionURL;
-            PrimColorSetClientRpc(target, pc.primColor.Value);
+            primObject.primTextureURL.Value = textureURL;
+            primObject.textureAssetID.Value = textureAssetID;
+            primObject.textureAssetCollectionURL.Value = textureAssetCollectionURL;
+            PrimColorSetClientRpc(target, primObject.primColor.Value);
             TextureSetClientRpc(target, textureURL);
         }
     }
