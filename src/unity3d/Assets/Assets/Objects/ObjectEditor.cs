@@ -896,7 +896,7 @@ public class ObjectEditor : NetworkBehaviour, IObjectInteractionListener
     protected void CollidableSetClientRpc(NetworkObjectReference target, bool collidable)
     {
         WorldObject wo = ((GameObject)target).GetComponent<WorldObject>();
-        Collider[] colliders = wo.GetComponent<WorldObject>().content.GetComponentsInChildren<Collider>();
+        Collider[] colliders = wo.content.GetComponentsInChildren<Collider>();
         foreach (Collider collider in colliders)
         {
             if (collider.gameObject.layer != UI.LAYER_UI)
@@ -944,8 +944,8 @@ public class ObjectEditor : NetworkBehaviour, IObjectInteractionListener
     [ClientRpc]
     protected void ColliderPolicySetClientRpc(NetworkObjectReference target, int colliderPolicy)
     {
-        GameObject wo = (GameObject)target;
-        Colliderator.Colliderify(wo, (Colliderator.ColliderPolicy)colliderPolicy, wo.GetComponent<WorldObject>().collidable.Value);
+        GameObject networkObject = (GameObject)target;
+        Colliderator.Colliderify(networkObject, (Colliderator.ColliderPolicy)colliderPolicy, networkObject.GetComponent<WorldObject>().collidable.Value);
     }
 
     [Rpc(SendTo.Server, InvokePermission = RpcInvokePermission.Everyone)]
