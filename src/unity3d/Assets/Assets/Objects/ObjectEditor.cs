@@ -748,7 +748,6 @@ public class ObjectEditor : NetworkBehaviour, IObjectInteractionListener
         {
             if (audioAutoplay)
             {
-                audioSource.clip = audioSource.clip;
                 audioSource.Play();
             }
             else
